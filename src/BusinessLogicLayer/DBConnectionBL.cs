@@ -1,0 +1,7 @@
+namespace BusinessLogicLayer
+{
+    public static class DBConnectionBL
+    {
+        public static string SetConnectionString { get; set; }
+    }
+}
