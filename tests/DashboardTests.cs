@@ -65,6 +65,8 @@ public class DashboardTests : IClassFixture<SiteFixture>
         var response = Get(HandOver.Replace("UserName=jdoe", "UserName="));
         Assert.Equal(HttpStatusCode.Found, response.StatusCode);
         Assert.Equal("/Login.aspx", response.Headers.Location.OriginalString);
-        Assert.Contains("<form method=\"get\" action=\"dashboard.aspx\">", Body(Get("/Login.aspx")));
+        var login = Get(response.Headers.Location.OriginalString);
+        Assert.Equal(HttpStatusCode.OK, login.StatusCode);
+        Assert.Contains("<form method=\"get\" action=\"dashboard.aspx\">", Body(login));
     }
 }
