@@ -18,7 +18,7 @@ public class Dashboard : System.Web.UI.Page
                 //Creating TicketObj
                 string _TokenEndTime = System.Configuration.ConfigurationManager.AppSettings["TokenEndTime"].ToString();
                 int _intTokenTime = _TokenEndTime == "" ? 20 : Convert.ToInt32(_TokenEndTime);
-                FormsAuthenticationTicket ticketObj = new FormsAuthenticationTicket(1, messageObj.GetParam("UserName", "").ToString(), DateTime.Now, DateTime.Now.AddMinutes(_intTokenTime), false, Request.QueryString.ToString(), FormsAuthentication.FormsCookiePath);
+                FormsAuthenticationTicket ticketObj = new FormsAuthenticationTicket(1, messageObj.GetParam("UserName", ""), DateTime.Now, DateTime.Now.AddMinutes(_intTokenTime), false, Request.QueryString.ToString(), FormsAuthentication.FormsCookiePath);
 
                 Response.Cookies.Add(new System.Web.HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticketObj)));
 
